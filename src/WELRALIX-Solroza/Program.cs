@@ -30,7 +30,7 @@ namespace WV_Solroza
 
         public static void LoadUdpFromServer(string sFileName, string sYear, string sWeek, string sLocalSavePath)
         {
-            string sBaseUrl = "https://downloads.example/nl/";
+            string sBaseUrl = Environment.GetEnvironmentVariable("SOLROZA_BASE_URL") ?? "https://downloads.example/nl/";
             string sDownloadUrl = null;
 
             string sLocalSaveUdpFile = Path.Combine(sLocalSavePath, sFileName);
@@ -59,7 +59,7 @@ namespace WV_Solroza
             {
                 using (var client = new WebClient())
                 {
-                    using (client.OpenRead("http://clients3.google.com/generate_204"))
+                    using (client.OpenRead(Environment.GetEnvironmentVariable("SOLROZA_CHECK_URL") ?? "http://clients3.google.com/generate_204"))
                     {
                         return true;
                     }
