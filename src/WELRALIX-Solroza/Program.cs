@@ -39,12 +39,13 @@ namespace WV_Solroza
             {
                 sBaseUrl += sYear + "/" + sWeek + "/";
 
-                WebClient webClient = new WebClient();
-
-                if (CheckForInternetConnection())
+                using (WebClient webClient = new WebClient())
                 {
-                    sDownloadUrl = sBaseUrl + sFileName;
-                    webClient.DownloadFile(sDownloadUrl, sLocalSaveUdpFile);
+                    if (CheckForInternetConnection())
+                    {
+                        sDownloadUrl = sBaseUrl + sFileName;
+                        webClient.DownloadFile(sDownloadUrl, sLocalSaveUdpFile);
+                    }
                 }
             }
             catch (Exception ex)
